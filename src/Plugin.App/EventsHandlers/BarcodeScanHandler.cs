@@ -64,7 +64,7 @@ namespace Plugin.App.EventsHandlers
                     return false;
                 }
 
-                if (user == null || user.Status != (uint)SailPlayStatus.Ok)
+                if (user == null || user.Status != (Clients.SailPlay.Enums.ResponceStatus)(uint)SailPlayStatus.Ok)
                 {
                     _operationService.AddErrorMessage("Неудалось получить информацию о госте.");
                     return false;

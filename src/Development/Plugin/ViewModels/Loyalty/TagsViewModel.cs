@@ -12,14 +12,14 @@ using Plugin.App.Interfaces;
 using Plugin.App.Models.SailPlay;
 using Plugin.Sdk.Wpf.ViewModels;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using Resto.Front.Api.UI;
 using Serilog;
 using Splat;
 
 namespace Plugin.App.Wpf.ViewModels.Loyalty
 {
-    public class TagsViewModel : ReactiveObject, IRoutableViewModel, IEnableLogger, IScreen
+    public partial class TagsViewModel : ReactiveObject, IRoutableViewModel, IEnableLogger, IScreen
     {
         private readonly CompositeDisposable _disposables;
         private readonly ILogger _logger;
@@ -32,13 +32,13 @@ namespace Plugin.App.Wpf.ViewModels.Loyalty
         private List<TagModel> _userTags;
         private readonly IObservable<Func<TagModel, bool>> _observableFilter;
 
-        [Reactive] public string SearchStr { get; set; }
-        [Reactive] public SourceList<TagModel> UserTags { get; set; }
-        [Reactive] public IObservableCollection<TagModel> UserTagsBindable { get; set; }
-        [Reactive] public bool ShowNoUserTagsMessage { get; set; }
-        [Reactive] public SourceList<TagModel> Tags { get; set; }
-        [Reactive] public IObservableCollection<TagModel> TagsBindable { get; set; }
-        [Reactive] public bool ShowNoTagsMessage { get; set; }
+        [Reactive] public partial string SearchStr { get; set; }
+        [Reactive] public partial SourceList<TagModel> UserTags { get; set; }
+        [Reactive] public partial IObservableCollection<TagModel> UserTagsBindable { get; set; }
+        [Reactive] public partial bool ShowNoUserTagsMessage { get; set; }
+        [Reactive] public partial SourceList<TagModel> Tags { get; set; }
+        [Reactive] public partial IObservableCollection<TagModel> TagsBindable { get; set; }
+        [Reactive] public partial bool ShowNoTagsMessage { get; set; }
 
         public System.Windows.Threading.Dispatcher Dispatcher => (HostScreen as AppRouterScreen)?.View.Dispatcher;
         public string UrlPathSegment => "ActionChoiceView";

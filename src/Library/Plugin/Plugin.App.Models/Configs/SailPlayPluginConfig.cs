@@ -1,4 +1,3 @@
-using Plugin.App.Models.Configs.Base;
 using System.Collections.Generic;
 using Clients.SailPlay.Models;
 

@@ -3,7 +3,7 @@ using Plugin.App.Wpf.Controls;
 using Plugin.Sdk.Extensions;
 using Plugin.Sdk.Wpf.ViewModels;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using Resto.Front.Api.Exceptions;
 using System;
 using System.Linq;
@@ -17,7 +17,7 @@ namespace Plugin.App.Wpf.Controls
     /// <summary>
     /// View-model добавления блюда быстрого меню
     /// </summary>
-    public class AddProductButtonViewModel : ReactiveObject, IDisposable
+    public partial class AddProductButtonViewModel : ReactiveObject, IDisposable
     {
         private readonly CompositeDisposable _disposables;
 
@@ -41,7 +41,7 @@ namespace Plugin.App.Wpf.Controls
         /// Добавляемый продут
         /// </summary>
         [Reactive]
-        public AddProductItem Product { get; set; }
+        public partial AddProductItem Product { get; set; }
 
         /// <summary>
         /// Команда добавления блюда
