@@ -1,4 +1,4 @@
-// Stand-in for the iiko Front program (not rebuilt): data objects the host hands to the plugin.
+// Заменитель программы iiko Front (не воссоздаётся): данные, которые хост отдаёт плагину.
 using System;
 using System.Collections.Generic;
 using System.Linq;

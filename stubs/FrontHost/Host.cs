@@ -1,4 +1,4 @@
-// Stand-in for the iiko Front program (not rebuilt): in-memory restaurant state, notifications and plugin loading.
+// Заменитель программы iiko Front (не воссоздаётся): состояние ресторана в памяти, уведомления и загрузка плагина.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for the iiko Front program (not rebuilt): console entry that loads the plugin and runs commands from stdin.
+// Заменитель программы iiko Front (не воссоздаётся): консоль, которая загружает плагин и выполняет команды со стандартного ввода.
 using System;
 using System.Globalization;
 using System.Text;

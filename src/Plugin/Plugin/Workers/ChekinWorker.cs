@@ -79,7 +79,7 @@ namespace Plugin.App.Workers
         /// <param name="orderProductCommentService">Сервис работы с комментариями к продукту в заказе.</param>
         /// <param name="configurationService">Сервис для работы с конфигурацией плагина</param>
         public ChekinWorker(ILogger logger, ICredentials credentials, IOperationService operationService, IValidateService validateService, ISailPlayUserService sailPlayUserService, IOrderUserService orderUserService, IOrderProductCommentService orderProductCommentService, BaseConfigurationService<SailPlayPluginConfig> configurationService)
-            : base(nameof(SendOrdersWorker), TimeSpan.FromSeconds(3), false, logger)
+            : base(nameof(ChekinWorker), TimeSpan.FromSeconds(3), false, logger)
         {
             _credentials = credentials;
             _operationService = operationService;
