@@ -1,6 +1,7 @@
-// Заменитель программы iiko Front (не воссоздаётся): консоль, которая загружает плагин и выполняет команды со стандартного ввода.
+// Заменитель программы iiko Front (не воссоздаётся): консоль, которая загружает плагин и выполняет команды из файла номенклатуры и со стандартного ввода.
 using System;
 using System.Globalization;
+using System.IO;
 using System.Text;
 using System.Threading;
 using Resto.Front.Api;
@@ -12,14 +13,26 @@ static class Program
     static int Main(string[] args)
     {
         Console.OutputEncoding = Console.InputEncoding = new UTF8Encoding(false);
-        if (args.Length != 2) { Console.WriteLine("usage: FrontHost.exe <plugin.dll> <configsDirectory>"); return 2; }
+        if (args.Length is < 2 or > 3) { Console.WriteLine("usage: FrontHost.exe <plugin.dll> <configsDirectory> [nomenclature file]"); return 2; }
         var host = new Host(args[1]);
         IFrontPlugin plugin;
-        try { plugin = host.LoadPlugin(args[0]); }
+        try
+        {
+            // Номенклатура есть в iiko Front до загрузки плагинов.
+            if (args.Length == 3) using (var file = File.OpenText(args[2])) RunAll(host, file);
+            plugin = host.LoadPlugin(args[0]);
+        }
         catch (Exception e) { Console.WriteLine("error: " + e.Message); return 1; }
         Console.WriteLine("plugin loaded: " + plugin.GetType().FullName);
+        RunAll(host, Console.In);
+        plugin.Dispose();
+        return 0;
+    }
+
+    static void RunAll(Host host, TextReader reader)
+    {
         string line;
-        while ((line = Console.ReadLine()) != null)
+        while ((line = reader.ReadLine()) != null)
         {
             var t = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             if (t.Length == 0 || t[0].StartsWith("#")) continue;
@@ -27,8 +40,6 @@ static class Program
             try { Run(host, t); }
             catch (Exception e) { Console.WriteLine("error: " + e.Message); }
         }
-        plugin.Dispose();
-        return 0;
     }
 
     static void Run(Host h, string[] t)

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -6,10 +7,12 @@ using Resto.Front.Api.UI;
 namespace Plugin.Sdk.Wpf.Controls;
 
 /// <summary>Поле ввода с подписью; по касанию — экранная клавиатура iiko.</summary>
-public class TouchInputWithDescription : UserControl
+/// <remarks>INotifyPropertyChanged для Text: без ReactiveUI.WPF привязки ReactiveUI не видят изменений DependencyProperty.</remarks>
+public class TouchInputWithDescription : UserControl, INotifyPropertyChanged
 {
     public static readonly DependencyProperty TextProperty = DependencyProperty.Register(nameof(Text), typeof(string),
-        typeof(TouchInputWithDescription), new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+        typeof(TouchInputWithDescription), new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+            (d, _) => ((TouchInputWithDescription)d).PropertyChanged?.Invoke(d, new PropertyChangedEventArgs(nameof(Text)))));
 
     public static readonly DependencyProperty DescriptionProperty = DependencyProperty.Register(nameof(Description), typeof(string),
         typeof(TouchInputWithDescription), new PropertyMetadata(string.Empty));
@@ -40,6 +43,8 @@ public class TouchInputWithDescription : UserControl
     }
 
     public IViewManager ViewManager { get; set; }
+
+    public event PropertyChangedEventHandler PropertyChanged;
 
     private void ShowKeyboard()
     {
