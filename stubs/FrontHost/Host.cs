@@ -78,6 +78,7 @@ public class Host(string configsDirectory) : IOperationService, INotificationSer
     public string GetConfigsDirectoryPath() => configsDirectory;
     public void ChangeProgressBarMessage(string message) => Console.WriteLine("[progress] " + message);
     public string ShowKeyboard(string title, string initialText) => initialText;
+    public void ShowErrorPopup(string message) => AddErrorMessage(message);
 
     public ProductGroup AddGroup(string number, string name, string parentNumber = null)
     {

@@ -86,6 +86,7 @@ namespace Resto.Front.Api.UI
     {
         void ChangeProgressBarMessage(string message);
         string ShowKeyboard(string title, string initialText);
+        void ShowErrorPopup(string message);
     }
 }
 

@@ -103,6 +103,8 @@ namespace Plugin.App.Tests
 
             Assert.Equal(new[] { "Веган" }, run.SailPlay.Users.Single(user => user.Card == "5555000011").Tags);
             Assert.Empty(run.SailPlay.Users.Single(user => user.Phone == "79001234567").Tags);
+
+            Assert.Throws<InvalidOperationException>(() => service.AddTagsToUser(new List<string> { "VIP" }, "79990000000", null));
         }
 
         [Fact]

@@ -36,12 +36,12 @@ namespace Plugin.App.Interfaces
         IEnumerable<TagModel> GetTags(string card, List<TagModel> tags);
 
         /// <summary>
-        /// Добавить теги пользователю
+        /// Добавить теги пользователю; исключение, если SailPlay не принял изменение
         /// </summary>
         void AddTagsToUser(List<string> tags, string phone, string card);
 
         /// <summary>
-        /// Удалить теги пользователя
+        /// Удалить теги пользователя; исключение, если SailPlay не принял изменение
         /// </summary>
         void RemoveTagsFromUser(List<string> tags, string phone, string card);
     }

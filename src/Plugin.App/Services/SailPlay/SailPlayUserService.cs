@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Clients.SailPlay;
+using Clients.SailPlay.Enums;
 using Clients.SailPlay.Models;
 using Plugin.App.Interfaces;
 using Plugin.App.Models.SailPlay;
@@ -33,9 +35,15 @@ public sealed class SailPlayUserService : ISailPlayUserService
 
     public IEnumerable<TagModel> GetTags(string card, List<TagModel> tags) => UserTags(null, card, tags);
 
-    public void AddTagsToUser(List<string> tags, string phone, string card) => _client.AddUserTags(tags, phone, card);
+    public void AddTagsToUser(List<string> tags, string phone, string card) => Check(_client.AddUserTags(tags, phone, card));
 
-    public void RemoveTagsFromUser(List<string> tags, string phone, string card) => _client.RemoveUserTags(tags, phone, card);
+    public void RemoveTagsFromUser(List<string> tags, string phone, string card) => Check(_client.RemoveUserTags(tags, phone, card));
+
+    private static void Check(Response answer)
+    {
+        if (answer.Status != ResponceStatus.Done)
+            throw new InvalidOperationException(answer.Message);
+    }
 
     private IEnumerable<TagModel> UserTags(string phone, string card, List<TagModel> tags)
     {

@@ -191,6 +191,7 @@ namespace Plugin.App.Wpf.ViewModels.Loyalty
             catch (Exception ex)
             {
                 _logger.Error(ex, ex.Message);
+                ViewManager.ShowErrorPopup("Не удалось сохранить теги гостя.");
             }
         }
 

@@ -8,13 +8,27 @@ namespace Plugin.App.Wpf.Controls
     /// </summary>
     public class AddProductButton : Button
     {
-        private readonly AddProductButtonViewModel _viewModel;
+        private AddProductButtonViewModel _viewModel;
+        private bool _unloaded;
 
         public AddProductButton()
         {
             _viewModel = new AddProductButtonViewModel(this);
             Command = _viewModel.AddProductCommand;
-            Unloaded += (sender, args) => _viewModel.Dispose();
+            Loaded += (sender, args) =>
+            {
+                if (!_unloaded)
+                    return;
+
+                _unloaded = false;
+                _viewModel = new AddProductButtonViewModel(this) { Product = _viewModel.Product };
+                Command = _viewModel.AddProductCommand;
+            };
+            Unloaded += (sender, args) =>
+            {
+                _unloaded = true;
+                _viewModel.Dispose();
+            };
         }
 
         /// <summary>
