@@ -9,6 +9,6 @@ public class Product
     [JsonProperty("sku")] public string Sku { get; set; }
     [JsonProperty("quantity")] public decimal Quantity { get; set; }
     [JsonProperty("price")] public decimal Price { get; set; }
-    [JsonProperty("is_modifier")] public bool IsModifer { get; set; }
+    [JsonProperty("is_modifier")] public bool IsModifier { get; set; }
     [JsonProperty("parent_position_num")] public int ParentPositionNum { get; set; }
 }

@@ -71,16 +71,16 @@ namespace Plugin.App.EventsHandlers
         {
             try
             {
-                var paymnetsInfo = string.Empty;
-                foreach (var orderPayments in order.Payments)
+                var paymentsInfo = string.Empty;
+                foreach (var payment in order.Payments)
                 {
-                    paymnetsInfo += $" Name: {orderPayments.Type.Name}, Sum: {orderPayments.Sum}, Status: {Enum.GetName(typeof(PaymentStatus), orderPayments.Status)},";
+                    paymentsInfo += $" Name: {payment.Type.Name}, Sum: {payment.Sum}, Status: {Enum.GetName(typeof(PaymentStatus), payment.Status)},";
                 }
 
-                if (string.IsNullOrEmpty(paymnetsInfo))
+                if (string.IsNullOrEmpty(paymentsInfo))
                     return "order have no payments";
 
-                return paymnetsInfo.Remove(paymnetsInfo.Length - 1);
+                return paymentsInfo.Remove(paymentsInfo.Length - 1);
             }
             catch (Exception e)
             {

@@ -23,7 +23,7 @@ namespace Plugin.App.Workers
     {
         #region Members
 
-        private const string _artickle = "13579024680135790123";
+        private const string _article = "13579024680135790123";
 
         /// <summary>
         /// Ключ значения
@@ -95,7 +95,7 @@ namespace Plugin.App.Workers
         {
             try
             {
-                var orders = _operationService.GetOrders(false).Where(o => o.Status != OrderStatus.Closed).Where(o => o.Items != null && !o.Items.GetProducts().Any(p => p.Sku == _artickle));
+                var orders = _operationService.GetOrders(false).Where(o => o.Status != OrderStatus.Closed).Where(o => o.Items != null && !o.Items.GetProducts().Any(p => p.Sku == _article));
                 if (TryAddCommentByOrderExternalData(orders))
                 {
                     return;

@@ -61,14 +61,14 @@ namespace Plugin.App.Workers
                 var orders = _operationService.GetOrders(false);
                 Logger.Information("[{WorkerName}] Все найденные заказы: {Orders}", nameof(SendOrdersWorker), orders.Select(x => $"{x.Number}:{x.Id} {x.Status} {(CheckSended(x) ? "Отправлен" : "Не отправлен")}").ToList());
 
-                var ordersForCashSendin = orders
+                var ordersForSending = orders
                     .Where(item => item.Status == OrderStatus.Closed)
                     .Where(item => !CheckSended(item));
-                Logger.Information("[{WorkerName}] Заказы подлежащие отправке: {Orders}", nameof(SendOrdersWorker), ordersForCashSendin?.Select(x => $"{x.Number}:{x.Id}"));
+                Logger.Information("[{WorkerName}] Заказы подлежащие отправке: {Orders}", nameof(SendOrdersWorker), ordersForSending?.Select(x => $"{x.Number}:{x.Id}"));
 
-                if (ordersForCashSendin.Any())
+                if (ordersForSending.Any())
                 {
-                    ordersForCashSendin.ToList().ForEach(item =>
+                    ordersForSending.ToList().ForEach(item =>
                     {
                         var answer = LoyaltyService.SendOrder(item);
 

@@ -23,7 +23,7 @@ namespace Plugin.App.Extensions.SailPlay
 					Sku = item.Sku,
 					Quantity = item.Quantity,
 					Price = item.Price,
-					IsModifer = item.IsModifer,
+					IsModifier = item.IsModifier,
 					ParentPositionNum = item.ParentPositionNum
 				});
 		}
@@ -51,7 +51,7 @@ namespace Plugin.App.Extensions.SailPlay
 								Sku = modifier.Product?.Number,
 								Quantity = modifier.Amount,
 								Price = modifier.ResultSum,
-								IsModifer = true,
+								IsModifier = true,
 								ParentPositionNum = orderProductItem.Id.ToInt32()
 							});
 						});
@@ -75,7 +75,7 @@ namespace Plugin.App.Extensions.SailPlay
 								Sku = orderCompoundItem.PrimaryComponent.Product?.Number,
 								Quantity = orderCompoundItem.Amount,
 								Price = orderCompoundItem.PrimaryComponent.ResultSum,
-								IsModifer = false,
+								IsModifier = false,
 								ParentPositionNum = Math.Abs(orderCompoundItem.Id.ToInt32())
 							});
 							orderCompoundItem.PrimaryComponent.Modifiers?.ToList().ForEach(modifier =>
@@ -86,7 +86,7 @@ namespace Plugin.App.Extensions.SailPlay
 									Sku = modifier.Product?.Number,
 									Quantity = modifier.Amount,
 									Price = modifier.ResultSum,
-									IsModifer = true,
+									IsModifier = true,
 									ParentPositionNum = Math.Abs(orderCompoundItem.Id.ToInt32()
 										+ orderCompoundItem.PrimaryComponent.Id.ToInt32())
 								});
@@ -101,7 +101,7 @@ namespace Plugin.App.Extensions.SailPlay
 								Sku = orderCompoundItem.SecondaryComponent.Product?.Number,
 								Quantity = orderCompoundItem.Amount,
 								Price = orderCompoundItem.SecondaryComponent.ResultSum,
-								IsModifer = false,
+								IsModifier = false,
 								ParentPositionNum = Math.Abs(orderCompoundItem.Id.ToInt32())
 							});
 							orderCompoundItem.SecondaryComponent.Modifiers?.ToList().ForEach(modifier =>
@@ -112,7 +112,7 @@ namespace Plugin.App.Extensions.SailPlay
 									Sku = modifier.Product?.Number,
 									Quantity = modifier.Amount,
 									Price = modifier.ResultSum,
-									IsModifer = true,
+									IsModifier = true,
 									ParentPositionNum = Math.Abs(orderCompoundItem.Id.ToInt32()
 										+ orderCompoundItem.SecondaryComponent.Id.ToInt32())
 								});
@@ -126,7 +126,7 @@ namespace Plugin.App.Extensions.SailPlay
 								Sku = modifier.Product?.Number,
 								Quantity = modifier.Amount,
 								Price = modifier.ResultSum,
-								IsModifer = true,
+								IsModifier = true,
 								ParentPositionNum = Math.Abs(orderCompoundItem.Id.ToInt32())
 							});
 						});

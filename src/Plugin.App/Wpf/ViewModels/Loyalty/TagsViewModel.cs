@@ -104,7 +104,7 @@ namespace Plugin.App.Wpf.ViewModels.Loyalty
 
         private Func<TagModel, bool> MakeFilter(string searchStr)
         {
-            return demoClass => demoClass.TagValue.Contains(searchStr);
+            return tag => tag.TagValue.Contains(searchStr);
         }
 
         private void AddToUserTags(string tag)
@@ -128,20 +128,20 @@ namespace Plugin.App.Wpf.ViewModels.Loyalty
         {
             try
             {
-                var _manualTags = _sailPlayUserService.GetCategoryTags(Enums.TagCategoryName.Manual).ToList();
+                var manualTags = _sailPlayUserService.GetCategoryTags(Enums.TagCategoryName.Manual).ToList();
                 if (string.IsNullOrEmpty(_card))
                 {
-                    _userTags = _sailPlayUserService.GetTagsByPhone(_phone, _manualTags).ToList();
+                    _userTags = _sailPlayUserService.GetTagsByPhone(_phone, manualTags).ToList();
                     Dispatcher.Invoke(() => UserTags.AddRange(_userTags));
                 }
                 else
                 {
-                    _userTags = _sailPlayUserService.GetTags(_card, _manualTags).ToList();
+                    _userTags = _sailPlayUserService.GetTags(_card, manualTags).ToList();
                     Dispatcher.Invoke(() => UserTags.AddRange(_userTags));
                 }
 
-                _manualTags.RemoveMany(UserTags.Items.ToList());
-                Dispatcher.Invoke(() => Tags.AddRange(_manualTags));
+                manualTags.RemoveMany(UserTags.Items.ToList());
+                Dispatcher.Invoke(() => Tags.AddRange(manualTags));
             }
             catch (Exception ex)
             {
