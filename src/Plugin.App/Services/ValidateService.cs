@@ -42,8 +42,8 @@ namespace Plugin.App.Services
         {
             var rangeCountCharArray = rangeCountChar.Split('-');
 
-            var minValue = rangeCountCharArray.Length > 1 ? (rangeCountCharArray[0]).ToInt(CultureInfo.CurrentCulture) : 0;
-            var maxValue = rangeCountCharArray.Length > 1 ? (rangeCountCharArray[1]).ToInt(CultureInfo.CurrentCulture) : (rangeCountCharArray[0]).ToInt(CultureInfo.CurrentCulture);
+            var minValue = rangeCountCharArray.Length > 1 ? rangeCountCharArray[0].ToInt(CultureInfo.CurrentCulture) : 0;
+            var maxValue = rangeCountCharArray.Length > 1 ? rangeCountCharArray[1].ToInt(CultureInfo.CurrentCulture) : rangeCountCharArray[0].ToInt(CultureInfo.CurrentCulture);
 
             return new CardNumberRangeValidator(minValue, maxValue).Validate(cardNumber).IsValid;
         }

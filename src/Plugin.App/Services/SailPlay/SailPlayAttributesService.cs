@@ -59,7 +59,7 @@ public sealed class SailPlayAttributesService : ISailPlayAttributesService
 
         if (order is IDeliveryOrder deliveryOrder)
         {
-            var orderAttr = new OrderAttributes()
+            return new OrderAttributes()
             {
                 PaymentMethod = PaymentMethod(deliveryOrder),
                 DeliveryType = deliveryOrder.OrderType?.OrderServiceType.ToString() ?? "Delivery",
@@ -72,7 +72,6 @@ public sealed class SailPlayAttributesService : ISailPlayAttributesService
                 NotDiscount = _paymentService.GetDiscountCount(deliveryOrder) == 0,
                 ExternalDiscount = GetExternalDiscount(order)
             };
-            return orderAttr;
         }
 
 

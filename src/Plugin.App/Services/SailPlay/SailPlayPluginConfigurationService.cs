@@ -31,13 +31,13 @@ public sealed class SailPlayPluginConfigurationService : BaseConfigurationServic
             var path = GetConfigFilePath();
             if (File.Exists(path))
             {
-                var json = File.ReadAllText(path);
+                var xml = File.ReadAllText(path);
 
-                config = GetConfigAsObject(File.ReadAllText(path));
+                config = GetConfigAsObject(xml);
                 if (config is null)
                 {
                     _logger.Information(
-                        "The loaded local config was empty, the base one will be applied\n ConfigData: " + json);
+                        "The loaded local config was empty, the base one will be applied\n ConfigData: " + xml);
                 }
                 else
                 {
@@ -48,13 +48,13 @@ public sealed class SailPlayPluginConfigurationService : BaseConfigurationServic
             path = GetBaseConfigFilePath();
             if (File.Exists(path))
             {
-                var json = File.ReadAllText(path);
+                var xml = File.ReadAllText(path);
 
-                config = GetConfigAsObject(File.ReadAllText(path));
+                config = GetConfigAsObject(xml);
                 if (config is null)
                 {
                     _logger.Information(
-                        "The loaded basic config was empty, the default one will be applied\n ConfigData: " + json);
+                        "The loaded basic config was empty, the default one will be applied\n ConfigData: " + xml);
                 }
                 else
                 {

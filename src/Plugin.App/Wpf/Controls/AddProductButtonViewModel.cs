@@ -27,14 +27,12 @@ namespace Plugin.App.Wpf.Controls
         {
             _view = view;
             AddProductCommand = ReactiveCommand.CreateFromObservable(AddProduct);
-            var subscribers = new CompositeDisposable
+            _disposables = new CompositeDisposable
             {
                 AddProductCommand.ThrownExceptions.Subscribe(ex =>
                 {
                 })
             };
-
-            _disposables = subscribers;
         }
 
         /// <summary>
